@@ -46,6 +46,7 @@ public class ModTests
         var crate = Game.LandCrate(gameStage, hour);
         crate.OnUpdateEntity();
         Assert.Equal(20 + group, Spawned(crate).Length);
+        Assert.Contains(Spawned(crate), e => e.entityClass % 2 > 0);
         foreach (Entity entity in Spawned(crate))
         {
             Assert.Equal(group, entity.entityClass / 2);

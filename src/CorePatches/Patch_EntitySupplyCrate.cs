@@ -91,7 +91,7 @@ public class WMMZAirdropSpawnZeds
                     blockPos.y = chunk.GetHeight(World.toBlockXZ((int)position.x), World.toBlockXZ((int)position.z)) + 1;
                     position.y = blockPos.y;
 
-                    Entity entity = EntityFactory.CreateEntity(_SEntityClassAndProbs[random2.Next(_SEntityClassAndProbs.Count - 1)].entityClassId, position);
+                    Entity entity = EntityFactory.CreateEntity(_SEntityClassAndProbs[random2.Next(_SEntityClassAndProbs.Count)].entityClassId, position);
                     var gm = GameManager.Instance;
                     gm.World.SpawnEntityInWorld(entity);
                     entity.SetSpawnerSource(EnumSpawnerSource.Dynamic);
