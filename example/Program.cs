@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 
-// Does the game's part.
 public static class Game
 {
     public static void LoadMod()
@@ -33,12 +32,11 @@ public static class Game
 
     static void Main(string[] args)
     {
-        string[] zombies = { "zombieBoe", "zombieJoe", "zombieArlene", "zombieMoe", "zombieDarlene", "zombieMarlene" };
         LoadMod();
         var crate = LandCrate(args.Length > 0 ? int.Parse(args[0]) : 1, args.Length > 1 ? int.Parse(args[1]) : 12);
         crate.OnUpdateEntity();
         foreach (Entity entity in crate.world.Entities.GetRange(2, crate.classMaxFood))
-            Console.WriteLine($"{zombies[entity.entityClass]} {entity.position.x} {entity.position.y} {entity.position.z}");
+            Console.WriteLine($"zombie{entity.entityClass} {entity.position.x} {entity.position.y} {entity.position.z}");
         crate.lootContainer.bTouched = true;
         crate.lootContainer.items.Clear();
         crate.OnUpdateEntity();

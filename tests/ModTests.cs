@@ -68,6 +68,10 @@ public class ModTests
             Assert.Equal(counts[i], Spawned(crate).Length);
         }
         crate = Game.LandCrate(1, 12);
+        BiomeSpawningClass.list["airdrop"].list.RemoveAt(0);
+        crate.OnUpdateEntity();
+        Assert.Empty(Spawned(crate));
+        crate = Game.LandCrate(1, 12);
         BiomeSpawningClass.list.Clear();
         crate.OnUpdateEntity();
         Assert.Empty(Spawned(crate));

@@ -74,6 +74,8 @@ public class WMMZAirdropSpawnZeds
                     }
                 }
                 BiomeSpawnEntityGroupDatas.Reverse();
+                if (BiomeSpawnEntityGroupDatas.Count == 0)
+                    return true;
                 System.Random random = new System.Random();
                 BiomeSpawnEntityGroupData BiomeSpawnEntityGroupData = BiomeSpawnEntityGroupDatas.First();
                 List<SEntityClassAndProb> _SEntityClassAndProbs = EntityGroups.list[BiomeSpawnEntityGroupData.entityGroupRefName];
