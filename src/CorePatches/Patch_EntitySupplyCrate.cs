@@ -108,9 +108,8 @@ public class WMMZAirdropSpawnZeds
         }
         public static int GetGamestageFromBounds(float x, float y, float z, string source, bool log = false)
         {
-            Vector3 spot = new Vector3(x, y, z);
-            Bounds _zBounds = new Bounds(new Vector3(spot.x, spot.y, spot.z), new Vector3(200f, 200f, 200f));
-            List<Entity> players = GameManager.Instance.World.GetEntitiesInBounds(typeof(EntityPlayer), _zBounds, new List<Entity>());
+            Bounds bounds = new Bounds(new Vector3(x, y, z), new Vector3(200f, 200f, 200f));
+            List<Entity> players = GameManager.Instance.World.GetEntitiesInBounds(typeof(EntityPlayer), bounds, new List<Entity>());
             List<int> list = new List<int>();
 
             foreach (Entity item in players)
