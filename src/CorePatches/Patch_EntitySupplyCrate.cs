@@ -94,8 +94,7 @@ public class WMMZAirdropSpawnZeds
                     position.y = blockPos.y;
 
                     Entity entity = EntityFactory.CreateEntity(_SEntityClassAndProbs[random2.Next(_SEntityClassAndProbs.Count)].entityClassId, position);
-                    var gm = GameManager.Instance;
-                    gm.World.SpawnEntityInWorld(entity);
+                    GameManager.Instance.World.SpawnEntityInWorld(entity);
                     entity.SetSpawnerSource(EnumSpawnerSource.Dynamic);
                     __instance.classMaxFood++;
                     if (__instance.classMaxFood >= GetMaxZombies())
