@@ -38,8 +38,8 @@ public class WMMZAirdropSpawnZeds
                 float xz = 20f;
                 if (__instance.IsBloodMoon)
                 {
-                    EntityPlayer playerCB = __instance.world.GetClosestPlayer(__instance, xz, false);
-                    if (playerCB == null)
+                    EntityPlayer playerNearby = __instance.world.GetClosestPlayer(__instance, xz, false);
+                    if (playerNearby == null)
                     {
                         __instance.IsBloodMoon = false;
                     }
